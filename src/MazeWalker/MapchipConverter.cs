@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Sc;
+using XLua;
 using System.Linq;
 using YamlDotNet.Serialization;
 using System.IO;

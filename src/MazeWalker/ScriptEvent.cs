@@ -1,4 +1,4 @@
-using Phase;
+using static MazeWalker.Phase;
 using MazeWalker.VM;
 
 namespace MazeWalker {

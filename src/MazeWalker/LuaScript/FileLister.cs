@@ -344,11 +344,10 @@ namespace MazeWalker.LuaScript
 		{
 			if (!Directory.Exists(i_data_dir))
 				return new string[] { };
-			// This keeps the text after the last backslash, so "X\Rule1" becomes "Rule1". With no
-			// backslash, LastIndexOf is -1 and the whole string is kept. The list stays in the
-			// order GetDirectories returns, unsorted.
+			// This keeps the last path component, so "X/Rule1" becomes "Rule1". The list stays in
+			// the order GetDirectories returns, unsorted.
 			return Directory.GetDirectories(i_data_dir)
-				.Select(dir => dir.Substring(dir.LastIndexOf('\\') + 1))
+				.Select(dir => Path.GetFileName(dir))
 				.Where(name => IsExistRule(name))
 				.ToArray();
 		}
@@ -366,7 +365,7 @@ namespace MazeWalker.LuaScript
 			// "Stage01.lua" becomes "Stage01". The list stays in the order the file system
 			// returns.
 			return Directory.GetFiles(dir, "*.lua")
-				.Select(path => path.Substring(path.LastIndexOf('\\') + 1))
+				.Select(path => Path.GetFileName(path))
 				.Select(fname => fname.Substring(0, fname.LastIndexOf(".lua")))
 				.ToArray();
 		}
@@ -383,7 +382,7 @@ namespace MazeWalker.LuaScript
 			var rule_info = LoadRuleInfo(_rule_name);
 
 			return Directory.GetDirectories(i_theme_dir)
-				.Select(dir => dir.Substring(dir.LastIndexOf('\\') + 1))
+				.Select(dir => Path.GetFileName(dir))
 				.Where(name => IsExistTheme(name))
 				.Where(name => IsSupport(rule_info, name))
 				.ToArray();
@@ -398,7 +397,7 @@ namespace MazeWalker.LuaScript
 			// Any subfolder counts as a walker here, whether or not it holds scripts. Unlike rules
 			// and stages, this list is sorted.
 			var wkrs = Directory.GetDirectories(i_walker_dir)
-				.Select(path => path.Substring(path.LastIndexOf('\\') + 1))
+				.Select(path => Path.GetFileName(path))
 				.ToArray();
 			System.Array.Sort(wkrs);
 			return wkrs;

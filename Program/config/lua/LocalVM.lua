@@ -1,0 +1,2 @@
+-- The walker's local VM: cs.assist:CopyTo pastes the world's walker table into this one.
+walker = {}

@@ -1,0 +1,6 @@
+namespace XLuaTest
+{
+    public struct MyStruct
+    {
+    }
+}
