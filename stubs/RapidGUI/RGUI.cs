@@ -37,11 +37,11 @@ namespace RapidGUI
 			return GuiFrame.input_value;
 		}
 
-		/// Controls inside a disabled scope stay disabled.
+		/// Sets whether the controls drawn in the scope are enabled; the previous state comes back at its end.
 		public class EnabledScope : GUI.Scope
 		{
 			readonly bool i_prev = GUI.enabled;
-			public EnabledScope(bool _enabled) { GUI.enabled = i_prev && _enabled; }
+			public EnabledScope(bool _enabled) { GUI.enabled = _enabled; }
 			protected override void CloseScope() { GUI.enabled = i_prev; }
 		}
 

@@ -38,7 +38,7 @@ namespace UnityEngine
 			var rest = words.Length < 2 ? "" : GuiFrame.Collapse(words[1]);
 			switch (words[0]) {
 			case "click": Frame("click", rest); break;
-			case "pick": Frame("pick", rest); break;
+			case "pick": Frame("pick", rest, rest); break;
 			case "set":
 				var lv = rest.Split(' ', 2);
 				Frame("set", lv[0], lv.Length < 2 ? "" : lv[1]);

@@ -1,0 +1,4 @@
+-- A stage whose maze fails to generate.
+function stage.GenerateMaze(seed)
+	error("broken on purpose")
+end

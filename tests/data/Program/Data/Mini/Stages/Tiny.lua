@@ -1,0 +1,1 @@
+function stage.GenerateMaze(seed) return true end

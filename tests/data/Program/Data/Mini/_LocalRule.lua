@@ -1,0 +1,1 @@
+-- Basic: nothing is added to the walker's local VM beyond the copied walker table.

@@ -1,0 +1,2 @@
+rule = {}
+function rule.QuestInit() return true end

@@ -1,0 +1,2 @@
+-- Returns a number where an action name belongs.
+return 1
