@@ -51,9 +51,11 @@ namespace MazeWalker.Tests
 		/// What the last frame drew, one control a line.
 		public static string[] Shown() { return GuiFrame.last.Select(c => c.ToString()).ToArray(); }
 
+		public static string[] Recent(int _count) { lock (s_log) { return s_log.TakeLast(_count).ToArray(); } }
+
 		public static bool Logged(string[] _lines, string _text) { return _lines.Any(l => l.Contains(_text)); }
 
-		/// Back to Playable with the shipped rule, theme, stage and walker, seed 1.
+		/// Rebooted to Playable with the shipped rule, theme, stage and walker, seed 1.
 		public static void Reset()
 		{
 			if (Phase.state == Phase.State.Error) { Do("click Reload Rule&Theme", "wait 3"); }
@@ -62,11 +64,9 @@ namespace MazeWalker.Tests
 			Config.data.stage.seed = 1;
 			Config.data.stage.is_random_seed = false;
 			Config.data.walkername = "RightHand";
-			if (!LuaScript.Rule.IsActive("Basic") || !LuaScript.Theme.IsActive("Plain")) {
-				Config.data.rulename = "Basic";
-				Config.data.themename = "Plain";
-				Phase.Change(Phase.State.Boot);
-			}
+			Config.data.rulename = "Basic";
+			Config.data.themename = "Plain";
+			Phase.Change(Phase.State.Boot);
 			Do("wait 3");
 			Assert.Equal(Phase.State.Playable, Phase.state);
 		}

@@ -114,10 +114,15 @@ namespace UnityEngine
 			m?.Invoke(this, null);
 		}
 
+		/// As in the engine, an exception from OnDestroy is logged and does not reach the caller of Destroy.
 		internal override void OnDestroyed()
 		{
 			s_live.Remove(this);
-			Invoke("OnDestroy");
+			try {
+				Invoke("OnDestroy");
+			} catch (TargetInvocationException e) {
+				Debug.unityLogger.logHandler.LogException(e.InnerException, this);
+			}
 			base.OnDestroyed();
 		}
 	}
