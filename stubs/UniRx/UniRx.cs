@@ -23,8 +23,6 @@ namespace UniRx
 		}
 
 		public IDisposable Subscribe(IObserver<T> _observer) { return i_subject.Subscribe(_observer); }
-
-		public override string ToString() { return Convert.ToString(Value); }
 	}
 
 	public class BoolReactiveProperty : ReactiveProperty<bool> { public BoolReactiveProperty(bool _initial = false) : base(_initial) {} }

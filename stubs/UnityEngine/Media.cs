@@ -24,12 +24,11 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 
 		public static Sprite Create(Texture2D _texture, Rect _rect, Vector2 _pivot, float _pixels_per_unit)
 		{
-			return new Sprite { texture = _texture, rect = _rect };
+			return new Sprite { rect = _rect };
 		}
 	}
 
@@ -90,7 +89,7 @@ namespace UnityEngine
 		public void Stop() { i_started = float.NaN; }
 	}
 
-	public enum AudioType { UNKNOWN, MPEG, OGGVORBIS, WAV }
+	public enum AudioType { MPEG, OGGVORBIS, WAV }
 }
 
 namespace UnityEngine.Networking
@@ -102,11 +101,10 @@ namespace UnityEngine.Networking
 
 		public bool isDone { get; private set; }
 
-		public UnityWebRequest SendWebRequest()
+		public void SendWebRequest()
 		{
 			data = File.ReadAllBytes(path);
 			isDone = true;
-			return this;
 		}
 	}
 

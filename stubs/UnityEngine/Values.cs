@@ -6,14 +6,12 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float _x, float _y) { x = _x; y = _y; }
-		public override string ToString() { return $"({x}, {y})"; }
 	}
 
 	public struct Vector3
 	{
 		public float x, y, z;
 		public Vector3(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
-		public override string ToString() { return $"({x}, {y}, {z})"; }
 	}
 
 	public struct Quaternion
@@ -50,7 +48,7 @@ namespace UnityEngine
 		public Rect(float _x, float _y, float _w, float _h) { x = _x; y = _y; width = _w; height = _h; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft, UpperCenter }
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Bilinear, Point }
 }

@@ -60,9 +60,9 @@ namespace XLua
 			Global = new LuaTable(this, script.Globals);
 		}
 
-		public object[] DoString(string _chunk, string _chunk_name = "chunk", LuaTable _env = null)
+		public object[] DoString(string _chunk, string _chunk_name = "chunk")
 		{
-			return Run(() => script.DoString(_chunk, _env?.table, _chunk_name));
+			return Run(() => script.DoString(_chunk, null, _chunk_name));
 		}
 
 		public LuaTable NewTable() { return new LuaTable(this, new Table(script)); }
@@ -224,8 +224,6 @@ namespace XLua
 		public int Length { get { return (int)table.Length; } }
 
 		public IEnumerable<object> GetKeys() { return table.Keys.Select(k => env.ToCs(k, typeof(object))).ToList(); }
-
-		public override string ToString() { return "table"; }
 	}
 
 	public class LuaFunction
@@ -239,7 +237,5 @@ namespace XLua
 		{
 			return env.Run(() => env.script.Call(function, (_args ?? new object[0]).Select(env.ToLua).ToArray()));
 		}
-
-		public override string ToString() { return "function"; }
 	}
 }
