@@ -11,7 +11,7 @@ using Xunit;
 namespace MazeWalker.Tests
 {
 	/// The game, started once by the player in a copy of Program/ (with tests/data/Program laid over it).
-	public class Game
+	public class Game : IDisposable
 	{
 		static readonly List<string> s_log = new List<string>();
 		static int s_mark;
@@ -29,6 +29,12 @@ namespace MazeWalker.Tests
 			Application.logMessageReceivedThreaded += (c, s, t) => { lock (s_log) { s_log.Add(c); } };
 			Player.Build();
 			Do("wait 3");
+		}
+
+		public void Dispose()
+		{
+			Directory.SetCurrentDirectory(Path.GetTempPath());
+			try { Directory.Delete(work, true); } catch (IOException) {}
 		}
 
 		static void Copy(string _from, string _to)
