@@ -81,7 +81,7 @@ namespace RapidGUI
 
 		public bool DoGUI()
 		{
-			if (GuiFrame.Draw("fold", i_title, isOpen ? "open" : "closed", "click", k => k == GuiFrame.Collapse(i_title))) { isOpen = !isOpen; }
+			if (GuiFrame.Clicked("fold", i_title, isOpen ? "open" : "closed")) { isOpen = !isOpen; }
 			if (isOpen) { i_actions.ForEach(a => a()); }
 			return isOpen;
 		}

@@ -83,7 +83,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		/// The player's fixed frame step, in seconds.
-		public static float deltaTime { get; internal set; } = 1f / 30f;
+		public static float deltaTime { get; } = 1f / 30f;
 		internal static float time;
 	}
 }

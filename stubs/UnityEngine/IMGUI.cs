@@ -61,9 +61,9 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static bool Clicked(string _kind, string _text)
+		public static bool Clicked(string _kind, string _text, string _value = null)
 		{
-			return Draw(_kind, _text, null, "click", k => Collapse(_text) == k);
+			return Draw(_kind, _text, _value, "click", k => Collapse(_text) == k);
 		}
 	}
 
