@@ -208,6 +208,7 @@ namespace MazeWalker.Tests
 			Assert.Equal(420.0, View(InfoMenu.env_view_list, "Env: sc").Get("menu.left_width").val);
 			Assert.Equal(1.0, View(InfoMenu.world_view_list, "World: stage").Get("walker.pos.y").val);
 			Assert.Equal("M@#", View(InfoMenu.local_view_list, "Local: walker").Get("map.  2").val);
+			Assert.Equal(7, ((Sc.xTable)View(InfoMenu.world_view_list, "World: stage").Get("maze.map")).dic.Count);
 			Game.Do("click Forward", "wait 6");
 			Assert.Equal(2.0, View(InfoMenu.world_view_list, "World: stage").Get("walker.pos.y").val);
 

@@ -14,19 +14,24 @@ namespace RapidGUI
 		public static class SliderSetting { public static float minWidth = 150f; public static float fieldWidth = 40f; }
 		public static GUILayoutOption fieldWidthMin;
 
-		/// Returns the value it was given, or the value that the player's `set LABEL VALUE` gives.
+		/// Returns the value it was given, or the value that the player's `set LABEL VALUE` gives;
+		/// text that does not read as the field's type leaves the value as it was.
 		public static T Field<T>(T _value, string _label = null)
 		{
 			if (!GuiFrame.Draw("field", _label, Convert.ToString(_value, CultureInfo.InvariantCulture), "set", k => k == _label)) { return _value; }
 			var text = GuiFrame.input_value;
 			var type = typeof(T);
-			return (T)(type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture));
+			try {
+				return (T)(type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture));
+			} catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException) {
+				return _value;
+			}
 		}
 
 		public static int Slider(int _value, int _min, int _max, string _label = null)
 		{
 			if (!GuiFrame.Draw("slider", _label, _value.ToString(), "set", k => k == _label)) { return _value; }
-			return Math.Clamp(int.Parse(GuiFrame.input_value), _min, _max);
+			return int.TryParse(GuiFrame.input_value, out var v) ? Math.Clamp(v, _min, _max) : _value;
 		}
 
 		/// Returns the current choice, or the listed value that the player's `pick VALUE` gives.

@@ -67,7 +67,7 @@ namespace UnityEngine
 			foreach (var mb in live) { Call(mb, "Update"); }
 			GuiFrame.Begin(_input, _key, _value);
 			foreach (var mb in MonoBehaviour.s_live.ToArray()) { Call(mb, "OnGUI"); }
-			if (!GuiFrame.End()) { Console.WriteLine($"no enabled control takes: {_input} {_key} {_value}".TrimEnd()); }
+			if (!GuiFrame.End()) { Console.WriteLine($"no enabled control takes: {_input} {_key} {(_value == _key ? "" : _value)}".TrimEnd()); }
 		}
 
 		/// An exception from a component is logged, as the engine does, and the frame goes on.

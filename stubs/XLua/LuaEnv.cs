@@ -205,11 +205,13 @@ namespace XLua
 			t.Set(names[names.Length - 1], env.ToLua(_value));
 		}
 
-		/// Visits the pairs whose key and value convert to the asked types.
+		/// Visits the pairs whose key is of the asked kind (a string key for string, a number key
+		/// for a number type) and whose value converts to the asked type.
 		public void ForEach<TKey, TValue>(Action<TKey, TValue> _action)
 		{
 			foreach (var pair in table.Pairs.ToArray()) {
 				if (pair.Value.IsNil()) { continue; }
+				if (typeof(TKey) == typeof(string) && pair.Key.Type != DataType.String) { continue; }
 				if (!Converts(pair.Key, typeof(TKey), out var k) || !Converts(pair.Value, typeof(TValue), out var v)) { continue; }
 				_action((TKey)k, (TValue)v);
 			}
