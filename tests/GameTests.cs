@@ -48,14 +48,24 @@ namespace MazeWalker.Tests
 		public void ChoosingRuleAndThemeReloadsThem()
 		{
 			Game.Reset();
+			Config.data.rulename = "Nope";
+			Phase.Change(Phase.State.Boot);
+			Game.Do("wait 3");
 			Open("System");
-			Game.Do("pick Mini", "wait 5");
-			Assert.True(Rule.IsActive("Mini"));
-			Assert.True(Theme.IsActive("Quiet"));
+			Game.Do("pick Basic", "wait 5");
 			Assert.Equal(Phase.State.Playable, Phase.state);
 
-			Game.Do("pick Basic", "wait 5", "pick Plain", "wait 5");
+			Game.Do("pick Mini", "wait 5");
+			Assert.True(Rule.IsActive("Mini"));
+			Assert.True(Theme.IsActive(FileLister.GetThemes("Mini")[0]));
+			Assert.Equal(Phase.State.Playable, Phase.state);
+
+			// Listed by both rules, and first for neither: the chosen theme stays.
+			var kept = FileLister.GetThemes("Mini").Last();
+			Game.Do("pick " + kept, "wait 5", "pick Basic", "wait 5");
 			Assert.True(Rule.IsActive("Basic"));
+			Assert.True(Theme.IsActive(kept));
+			Game.Do("pick Plain", "wait 5");
 			Assert.True(Theme.IsActive("Plain"));
 			Assert.Equal(Phase.State.Playable, Phase.state);
 		}

@@ -42,6 +42,7 @@ namespace MazeWalker.Tests
 			Assert.Contains("    [0] 3 (Int32)", dump);
 
 			Assert.Null(VMap.Load("Test/none.yaml")["values.i"]);
+			Assert.Equal("mine", VMap.Load<System.Collections.Generic.Dictionary<string, object>>("Test/vmap.yaml")["later.b"]);
 		}
 
 		[Fact]
@@ -109,11 +110,15 @@ namespace MazeWalker.Tests
 			w.WriteDouble(1.5, "F2");
 			w.WriteString("s");
 			w.Next();
+			w.delimiter = ';';
+			w.WriteString("a");
+			w.WriteString("b");
+			w.Next();
 			Assert.False(w.Open(dir + "/other.csv", false));
 			Assert.StartsWith("sc.CsvWriter.Open() : failed", w.error_msg);
 			w.Close();
 			Assert.False(w.WriteString("late"));
-			Assert.Equal(new[] { "5, " + 1.5.ToString("F2") + ", s" }, File.ReadAllLines(dir + "/w.csv"));
+			Assert.Equal(new[] { "5, " + 1.5.ToString("F2") + ", s", "a; b" }, File.ReadAllLines(dir + "/w.csv"));
 
 			var log = TextLogWriter.Create(dir, "t");
 			log.Write("m1");

@@ -164,9 +164,9 @@ namespace MazeWalker.Tests
 			var s1 = GameObject.Find("s1").GetComponent<AudioSource>();
 			Assert.Equal(0.5f * 80 / 100, s1.volume, 4);
 			bool Playing(string _name) => GameObject.Find(_name).GetComponent<Sc.uAudioClip>().is_playing;
-			Assert.True(Playing("t:01") && !Playing("t:00"));
-			Game.Do("wait 7");
 			Assert.True(Playing("t:00") && !Playing("t:01"));
+			Game.Do("wait 7");
+			Assert.True(Playing("t:01") && !Playing("t:00"));
 			Assert.True(s1.isPlaying);
 
 			Lua("cs.bgm:Stop('t') cs.se:StopAll() return true");
@@ -233,9 +233,10 @@ namespace MazeWalker.Tests
 				ev_log = ''
 				function stage.Ev(si, p, rp)
 					ev_log = ev_log .. p.n .. ':' .. tostring(rp and rp.k) .. ';'
-					if rp == nil then event:SetRepeat({ k = 1 }) end
+					if rp == nil then event:SetRepeat({ k = 1 }) event:Enqueue('late', 'stage.Late', {}) end
 					return true
 				end
+				function stage.Late() ev_log = ev_log .. 'late;' return true end
 				event:Enqueue('sec', 'stage.Ev', { n = 7 })
 				return true");
 			Assert.False(Phase.AllowSwitch());
@@ -243,10 +244,10 @@ namespace MazeWalker.Tests
 			Assert.True(Phase.AllowSwitch());
 			Lua("event:UnsetCrossPhases('sec') return true");
 			Assert.False(Phase.AllowSwitch());
-			Game.Do("wait 1");
+			Assert.DoesNotContain(Game.Do("wait 1"), l => l.Contains("Exception"));
 			Assert.Equal(new object[] { "7:nil;", true }, Lua("return ev_log, event:IsExist('sec')"));
 			Game.Do("wait 1");
-			Assert.Equal(new object[] { "7:nil;7:1;", false }, Lua("return ev_log, event:IsExist('sec')"));
+			Assert.Equal(new object[] { "7:nil;7:1;late;", false }, Lua("return ev_log, event:IsExist('sec')"));
 			Assert.True(Phase.AllowSwitch());
 		}
 
@@ -283,6 +284,7 @@ namespace MazeWalker.Tests
 				6L, 6L, 0L, 10L, 0L, 12L, 99L }, r);
 			Assert.Equal(99, Config.data.stage.seed);
 			Assert.True(Game.Logged(Game.Recent(5), "[ WorldVM(script) ] from lua"));
+			Assert.True(Game.Logged(Game.Recent(9), "[ Flag.Off() ] not exist. name=nope") && Game.Logged(Game.Recent(5), "[ Aging.GetValue() ]"));
 			Config.data.stage.seed = 1;
 		}
 

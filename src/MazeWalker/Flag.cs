@@ -23,7 +23,7 @@ namespace MazeWalker {
 		}//Create
 
 		private bool Init() {
-			i_log = LogWriter.Create("Flag", null);
+			i_log = LogWriter.Create(null, "Flag");
 			i_dic = new Dictionary<string, bool>();
 			return true;
 		}//Init

@@ -65,7 +65,7 @@ public static class Menubar
     // If the configured stage is not in the list, the first stage is chosen instead. idx stays -1
     // for this frame, so both arrow buttons are disabled.
     if(idx < 0)  //$ 指定されたstage名が不正.
-    {   Config.data.stage.name = (stages[0] != null) ? stages[0] : "";  }
+    {   Config.data.stage.name = (stages.Length > 0) ? stages[0] : "";  }
 
     // Stage stepping is locked while a quest is running, and at either end of the list.
     using(new RGUI.EnabledScope(!Phase.is_inplay && (0 < idx))) {

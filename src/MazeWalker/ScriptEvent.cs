@@ -148,7 +148,7 @@ namespace MazeWalker {
             // Sums up the results of all the queues.
             IsSuccess suc = IsSuccess.Create(0);
 
-            foreach (var v in i_dic.Values) {
+            foreach (var v in i_dic.Values.ToArray()) {
                 // i_act_queue is set so scripts can call SetRepeat and read section_name and
                 // is_first_call during the call.
                 i_act_queue = v;

@@ -36,7 +36,7 @@ public class Aging {
 		//--------
 		//	log
 		//--------
-		i_log	= Sc.LogWriter.Create("Aging");
+		i_log	= Sc.LogWriter.Create(null, "Aging");
 
 		//--------
 		//	変数生成

@@ -465,9 +465,9 @@ public class PhaseProc : MonoBehaviour {
 				//	出来たらテーマ選択
 				//--------
 				var themes	= FileLister.GetThemes(Rule.GetActiveName());
-				// When the active theme does not belong to the newly loaded rule, the first listed
+				// When the configured theme does not belong to the newly loaded rule, the first listed
 				// theme is chosen instead. An empty theme list would throw here.
-				if(!themes.Contains(Theme.GetActiveName())) {
+				if(!themes.Contains(Config.data.themename)) {
 					Config.data.themename	= themes[0];
 				}
 				

@@ -181,10 +181,10 @@ namespace Sc
       // place and then returned. Both arrays come from one dictionary, so index cnt pairs each key
       // with its value.
       object[] keys = new object[map.Keys.Count];
-      map.Keys.CopyTo(keys, 0);
+      ((System.Collections.ICollection)map.Keys).CopyTo(keys, 0);
 
       object[] values = new object[map.Values.Count];
-      map.Values.CopyTo(values, 0);
+      ((System.Collections.ICollection)map.Values).CopyTo(values, 0);
 
       map.Clear();
 

@@ -486,7 +486,7 @@ namespace Sc {
 
 			//--------	レコードを出力する
 			for (int i=0; i<i_token.Count; i++) {
-				i_writer.Write((i == 0 ? "" : ", ") + i_token[i]);
+				i_writer.Write((i == 0 ? "" : i_delimiter + " ") + i_token[i]);
 			}
 			i_writer.WriteLine();
 			i_writer.Flush();

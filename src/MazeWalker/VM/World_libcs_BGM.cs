@@ -142,7 +142,7 @@ namespace MazeWalker.VM {
 
             public BgmScene() {
                 i_list       = new List <uAudioClip>();
-                i_idx        = 0;
+                i_idx        = -1;
                 i_is_random  = false;
                 i_is_playing = false;
             }
@@ -167,6 +167,7 @@ namespace MazeWalker.VM {
 
             public void Stop() {
                 i_is_playing = false;
+                i_idx        = -1;
 
                 foreach( var it in i_list ) {
                     if( it.is_playing ) { it.Stop(); }
@@ -183,7 +184,7 @@ namespace MazeWalker.VM {
                 if( count < 1 )      { return; }
 
                 // 現在の曲が演奏中ならここで無事故退出
-                if( i_list[ i_idx ].is_playing ) { return; }
+                if( i_idx >= 0 && i_list[ i_idx ].is_playing ) { return; }
 
                 // 次曲の決定
                 if( i_is_random ) {
