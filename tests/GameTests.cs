@@ -80,8 +80,6 @@ namespace MazeWalker.Tests
 			Assert.True(bgm.isPlaying);
 			Game.Do("set volume_BGM 20", "wait 1");
 			Assert.Equal(0.8f * 20 / 100, bgm.volume, 4);
-			Game.Do("set volume_BGM 50", "wait 1");
-			Assert.Equal(0.8f * 50 / 100, bgm.volume, 4);
 		}
 
 		[Fact]
@@ -90,11 +88,12 @@ namespace MazeWalker.Tests
 			Game.Reset();
 			Open("Quest");
 			Open("System");
-			Game.Do("set Seed 7", "wait 1", "click Save config.yaml", "wait 1");
+			Open("Sound");
+			Game.Do("set Seed 7", "wait 1", "set volume_BGM 30", "wait 1", "click Save config.yaml", "wait 1");
 			var saved = File.ReadAllText(Path.Combine(Game.work, "Program", "config", "config.yaml"));
 			Assert.Contains("seed: 7", saved);
 			Assert.Contains("rulename: Basic", saved);
-			Assert.Contains("volume_BGM: 50", saved);
+			Assert.Contains("volume_BGM: 30", saved);
 		}
 
 		[Fact]

@@ -127,7 +127,7 @@ namespace UnityEngine.Networking
 				var id = Encoding.ASCII.GetString(d, at, 4);
 				int size = BitConverter.ToInt32(d, at + 4);
 				if (id == "fmt " && at + 16 <= d.Length) { byte_rate = BitConverter.ToInt32(d, at + 16); }
-				if (id == "data" && 0 < byte_rate) { return new AudioClip { name = Path.GetFileName(_request.path), length = (float)size / byte_rate }; }
+				if (id == "data" && 0 < byte_rate) { return new AudioClip { length = (float)size / byte_rate }; }
 				at += 8 + size + (size & 1);
 			}
 			throw new InvalidDataException("no fmt or data chunk: " + _request.path);

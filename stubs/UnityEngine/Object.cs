@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public virtual string name { get; set; }
 
-		public override string ToString() { return name; }
-
 		/// Destroys at once: a GameObject leaves the scene with its children and components,
 		/// and each MonoBehaviour gets OnDestroy.
 		public static void Destroy(Object _obj)
@@ -33,7 +31,6 @@ namespace UnityEngine
 		internal static readonly List<GameObject> s_live = new List<GameObject>();
 		readonly List<Component> i_components = new List<Component>();
 
-		public override string name { get; set; }
 		public Transform transform { get; }
 
 		public GameObject(string _name = "New Game Object")
@@ -95,18 +92,14 @@ namespace UnityEngine
 		public bool isActiveAndEnabled { get { return enabled && !destroyed && !gameObject.destroyed; } }
 	}
 
-	/// The player calls Awake when the component is added, Start before its first Update,
-	/// then Update and OnGUI every frame, and OnDestroy when it is destroyed.
+	/// The player calls Start before its first Update, then Update and OnGUI every frame,
+	/// and OnDestroy when it is destroyed.
 	public class MonoBehaviour : Behaviour
 	{
 		internal static readonly List<MonoBehaviour> s_live = new List<MonoBehaviour>();
 		internal bool started;
 
-		internal void Register()
-		{
-			s_live.Add(this);
-			Invoke("Awake");
-		}
+		internal void Register() { s_live.Add(this); }
 
 		internal void Invoke(string _method)
 		{

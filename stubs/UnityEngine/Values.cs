@@ -48,7 +48,7 @@ namespace UnityEngine
 		public Rect(float _x, float _y, float _w, float _h) { x = _x; y = _y; width = _w; height = _h; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter }
+	public enum TextAnchor { UpperCenter }
 
-	public enum FilterMode { Bilinear, Point }
+	public enum FilterMode { Point }
 }

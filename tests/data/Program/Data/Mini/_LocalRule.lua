@@ -1,1 +1,1 @@
--- Basic: nothing is added to the walker's local VM beyond the copied walker table.
+-- Mini: nothing is added to the walker's local VM beyond the copied walker table.
