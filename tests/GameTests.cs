@@ -54,6 +54,8 @@ namespace MazeWalker.Tests
 			Open("System");
 			Game.Do("pick Basic", "wait 5");
 			Assert.Equal(Phase.State.Playable, Phase.state);
+			Assert.Contains("Plain", FileLister.GetThemes("Basic"));
+			Assert.DoesNotContain("Long", FileLister.GetThemes("Basic"));
 
 			Game.Do("pick Mini", "wait 5");
 			Assert.True(Rule.IsActive("Mini"));

@@ -209,6 +209,7 @@ namespace MazeWalker {
 			// null.
 			LuaTable ltable = i_cres.Get<LuaTable>(i_path,true);
 			i_map = StringArrayMap.Create(ltable, i_name, i_log);
+			i_map.SetUnknownChar(C_MapChip_Unknown);
 			return i_map;
 		}
 

@@ -446,11 +446,11 @@ namespace MazeWalker.LuaScript
 			{
 				// The first entry with the rule's name decides. Only as many version numbers as
 				// the theme lists are compared. A theme listing 1,2 fits rule versions 1,2 and
-				// 1,2,7 but not 1,3, and an empty list fits any version.
+				// 1,2,7 but not 1,3 or 1, and an empty list fits any version.
 				if (_rule.name == rule.name)
 				{
 					for (int i = 0; i < rule.version.Count; ++i)
-						if (_rule.version[i] != rule.version[i])
+						if (i >= _rule.version.Count || _rule.version[i] != rule.version[i])
 							return false;
 					return true;
 				}

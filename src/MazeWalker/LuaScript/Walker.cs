@@ -117,7 +117,7 @@ namespace MazeWalker.LuaScript
 		{
 			_act = _obj = null;
 			if (!FileLister.IsExistWalkerFile(i_walkername, C_LuaFile_Action))
-				i_log.Error(C_LuaFile_Action, "not exist.", false);
+				return i_log.Error(C_LuaFile_Action, "not exist.", false);
 			// The Action script is loaded and run again on every call, so edits take effect at the
 			// next step.
 			VM.LocalVM.SI.UpdateInstance();

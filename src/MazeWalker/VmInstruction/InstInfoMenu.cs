@@ -28,6 +28,7 @@ namespace MazeWalker.VmInstruction {
 
         public bool AddFolder( string _title, int _vm_no, string _path, bool _enable_func, bool _is_open ) {
             _title = _title == null ? "" : _title;
+            _path  = _path  == null ? "" : _path;
 
             if( _vm_no < 0 || 2 < _vm_no ) {
                 return i_log.Error( "AddView", $"select 1~2. vm_no={_vm_no}", false );
