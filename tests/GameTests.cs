@@ -220,8 +220,12 @@ namespace MazeWalker.Tests
 			Assert.Equal(1.0, View(InfoMenu.world_view_list, "World: stage").Get("walker.pos.y").val);
 			Assert.Equal("M@#", View(InfoMenu.local_view_list, "Local: walker").Get("map.  2").val);
 			Assert.Equal(7, ((Sc.xTable)View(InfoMenu.world_view_list, "World: stage").Get("maze.map")).dic.Count);
+			var held = View(InfoMenu.world_view_list, "World: stage").dic;
+			WorldVM.SI.cres.DoStringR("stage.loop = { n = 1 } stage.loop.me = stage.loop return true");
 			Game.Do("click Forward", "wait 6");
 			Assert.Equal(2.0, View(InfoMenu.world_view_list, "World: stage").Get("walker.pos.y").val);
+			Assert.Equal(2.0, ((Sc.xTable)held["walker"]).Get("pos.y").val);
+			Assert.Equal(new[] { "n" }, ((Sc.xTable)held["loop"]).dic.Keys);
 
 			Open("World: stage");
 			Open("walker");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Sc;
@@ -28,6 +29,11 @@ namespace MazeWalker.Tests
 			Assert.Null(v["values.none"]);
 			Assert.Null(v["values..i"]);
 			Assert.Null(v["values.i.x"]);
+			Assert.Null(v["values.n"]);
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try { Assert.Equal(1.5, VMap.Load("Test/vmap.yaml")["values.d"]); }
+			finally { CultureInfo.CurrentCulture = culture; }
 
 			v["values.i"] = 5;
 			v["none.x"] = 1;
@@ -71,6 +77,7 @@ namespace MazeWalker.Tests
 			d.format = "F3";
 			Assert.Equal(1.25.ToString("F3"), d.str);
 			Assert.Equal("txt", cvString.Create(c, "t.s").str);
+			Assert.Null(cvString.Create(c, "t", "none", false).str);
 
 			Assert.Null(cvInt.Create(c, "t.sub"));
 			Assert.Null(cvInt.Create(c, "none.x"));

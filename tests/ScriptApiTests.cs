@@ -132,6 +132,9 @@ namespace MazeWalker.Tests
 			Assert.Equal(0f, sr.sprite.rect.x);
 			Game.Do("wait 16");
 			Assert.Equal(16f, sr.sprite.rect.x);
+			var imgs = new System.Collections.Generic.Dictionary<string, Sc.uSpriteImage> { { "i", new Sc.uSpriteImage() } };
+			Assert.Equal(new[] { true, false, false, false }, new[] { "_*01_<", "0Z", "0*", "01_" }
+				.Select(p => new Sc.uSpriteAnimation { img_name = "i", pattern = p }.Init("t", imgs)));
 
 			Lua(@"cs.sprite:GetObject('w2'):Hide()
 				cs.sprite:CreateObjectAt('G', 'g2', 'walker'):SetPosition(0, 5, 0)

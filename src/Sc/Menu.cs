@@ -293,7 +293,7 @@ namespace Sc
 					// A full Lua collection runs before each load; reading and running happen
 					// under one lock.
 					i_lua.DoString("collectgarbage(\"collect\")", C_ChunkName);
-					string script = File.OpenText(Dir.MakePath(_filename)).ReadToEnd();
+					string script = File.ReadAllText(Dir.MakePath(_filename));
 					_retv = i_lua.DoString(script, C_ChunkName);
 				}
 			}
@@ -508,7 +508,7 @@ namespace Sc
 			string s = null;
 			try
 			{
-				s = File.OpenText(Dir.MakePath(_filename)).ReadToEnd();
+				s = File.ReadAllText(Dir.MakePath(_filename));
 				return Encoding.GetEncoding("UTF-8").GetBytes(s);
 			}
 			catch(Exception e)
@@ -554,7 +554,7 @@ namespace Sc
 			}
 			try
 			{
-				string script = File.OpenText(Dir.MakePath(_filename)).ReadToEnd();
+				string script = File.ReadAllText(Dir.MakePath(_filename));
 				retv = i_lua.DoString(script, C_ChunkName);
 			}
 			catch(Exception e)

@@ -91,11 +91,12 @@ public class uAudioClip : MonoBehaviour
       case ".ogg": request = UnityWebRequestMultimedia.GetAudioClip(path, AudioType.OGGVORBIS);break;
       case ".wav": request = UnityWebRequestMultimedia.GetAudioClip(path, AudioType.WAV)     ;break;
       default:   return i_log.Error("Create", "unsupported file type. file="+Dir.SPath(_filename)); }
-    request.SendWebRequest();
+    using(request)
+    { request.SendWebRequest();
     // Busy-waits until the load finishes, so Init blocks the main thread for the whole file load.
     do {}while(!request.isDone);
 
-    i_source.clip = i_clip = DownloadHandlerAudioClip.GetContent(request);
+    i_source.clip = i_clip = DownloadHandlerAudioClip.GetContent(request); }
     }catch(System.Exception _e)
     { return i_log.Error("Create", _e.Message); }
 
@@ -126,7 +127,8 @@ public class uAudioClip : MonoBehaviour
     { Stop(); }
 
     // Audioデータ(API: "AudioClip.LoadAudioData"で読み込んだデータ)のアンロード
-    i_clip.UnloadAudioData();
+    // A clip whose load failed has no data to unload.
+    i_clip?.UnloadAudioData();
 
     Destroy(i_source.gameObject);
   }

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using YamlDotNet.Serialization;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Sc
 {
@@ -28,7 +29,7 @@ namespace Sc
 
       try
       {
-        StreamReader sr = File.OpenText(Dir.MakePath(_path));
+        using StreamReader sr = File.OpenText(Dir.MakePath(_path));
         var deserializer = new Deserializer();
         object obj = deserializer.Deserialize(sr);
         sr.Close();
@@ -48,7 +49,7 @@ namespace Sc
 
       try
       {
-        StreamReader sr = File.OpenText(Dir.MakePath(_path));
+        using StreamReader sr = File.OpenText(Dir.MakePath(_path));
         var deserializer = new Deserializer();
         T obj = deserializer.Deserialize<T>(sr);
         sr.Close();
@@ -75,7 +76,7 @@ namespace Sc
 		public bool Save(string _filename) {
 			try
 			{
-				TextWriter tw = File.CreateText(Dir.MakePath(_filename));
+				using TextWriter tw = File.CreateText(Dir.MakePath(_filename));
 				Serializer s = new Serializer();
 				s.Serialize(tw, i_map);
 				tw.Close();
@@ -115,7 +116,7 @@ namespace Sc
         {
           // Each scalar is written as "key = value (TypeName)", so the conversions done by
           // ProcValue can be seen in the dump.
-          _csv.WriteString(_header + elem.ToString() + " = " + map.ToString() + " (" + map.GetType().Name + ")");
+          _csv.WriteString(_header + elem.ToString() + " = " + map?.ToString() + " (" + map?.GetType().Name + ")");
           _csv.Next();
         }
       }
@@ -145,7 +146,7 @@ namespace Sc
         }
         else
         {
-          _csv.WriteString(_header + num + " " + map.ToString() + " (" + map.GetType().Name + ")");
+          _csv.WriteString(_header + num + " " + map?.ToString() + " (" + map?.GetType().Name + ")");
           _csv.Next();
         }
       }
@@ -153,12 +154,12 @@ namespace Sc
 
     static private bool IsDictionary(dynamic _obj) {
       // Containers are detected by type name, so any type whose name contains "Dictionary" or
-      // "List" is treated as one.
-      return -1 < _obj.GetType().Name.IndexOf("Dictionary");
+      // "List" is treated as one. A null value, such as an empty YAML entry, is neither.
+      return _obj != null && -1 < _obj.GetType().Name.IndexOf("Dictionary");
     }
     
     static private bool IsList(dynamic _obj) {
-      return -1 < _obj.GetType().Name.IndexOf("List");
+      return _obj != null && -1 < _obj.GetType().Name.IndexOf("List");
     }
 
     static private object ProcMerge(dynamic _map) {
@@ -264,7 +265,7 @@ namespace Sc
       }
 
       double result2 = 0;
-      if (double.TryParse(vstr, out result2))
+      if (double.TryParse(vstr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result2))
       {
         return result2;
       }

@@ -158,9 +158,11 @@ namespace Sc
         public cValue SetValueIfNotExist(dynamic _value)
         {
             // Any non-null value, including false or 0, counts as set and is left unchanged. The
-            // lookup runs outside the lock, so the check and the write are not one step.
-            if (i_cres.GetNolog<dynamic>(i_path_full)==null) {
-                LockedSetVal(_value);
+            // check and the write are one step under the shared lock.
+            lock (s_lock) {
+                if (i_cres.GetNolog<dynamic>(i_path_full)==null) {
+                    SetVal(_value);
+                }
             }
             // Returns this, so the call can be chained after Create.
             return this;

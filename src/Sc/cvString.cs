@@ -76,9 +76,8 @@ namespace Sc
         /// </summary>
         protected override string GetStr()
         {
-            // If the stored string is null, this throws at run time. Unlike the other types, no
-            // format applies.
-            return GetVal().ToString();
+            // A missing or null string gives null. Unlike the other types, no format applies.
+            return GetVal();
         }
     }
 }

@@ -95,10 +95,10 @@ public class uSpriteAnimation
   { if(_pat == null)
     { return false; }
     // Pattern syntax: '*' marks a frame that can be picked at random, '_' jumps to a random '*'
-    // frame, and '<' loops back to the start.
-    const string C_PatternRegex = "_?(\\*?[0123456789ABCDEF]+[_<]?)+<?";
-    // IsMatch is not anchored, so this only requires that some part of the pattern matches.
-    if(!Regex.IsMatch(_pat, C_PatternRegex))
+    // frame, and '<' loops back to the start. The whole pattern must match, one frame a group so
+    // that a bad pattern fails at once, and a '_' needs a '*' frame to jump to.
+    const string C_PatternRegex = "^_?(\\*?[0123456789ABCDEF][_<]?)+<?\\z";
+    if(!Regex.IsMatch(_pat, C_PatternRegex) || (_pat.IndexOf('_') >= 0 && _pat.IndexOf('*') < 0))
     { return false; }
     return true; }
 

@@ -46,7 +46,8 @@ public class uSpriteImage
     if(i_t2d == null)
     { return false; }
     if(!CreateFrame(i_t2d, _detail))
-    { return false; }
+    { UnityEngine.Object.Destroy(i_t2d);
+      return false; }
 
     return true;
   }
@@ -84,7 +85,9 @@ public class uSpriteImage
     // A 1x1 placeholder that LoadImage resizes to the size of the loaded image.
     var t2d = new Texture2D(1, 1);
     try
-    { ImageConversion.LoadImage(t2d, bin);
+    { if(!ImageConversion.LoadImage(t2d, bin))
+      { i_log.Error("LoadTexture", "texture load failed.");
+        return null; }
       // Point filtering keeps pixel-art edges sharp when the sprite is scaled.
       t2d.filterMode = FilterMode.Point; }
     catch{   
@@ -97,7 +100,7 @@ public class uSpriteImage
   bool CreateFrame(Texture2D _t2d, uSpriteDetail _detail)
   {
     // check image size
-    if(_t2d.width % width != 0 || _t2d.height % height != 0)
+    if(width < 1 || height < 1 || _t2d.width % width != 0 || _t2d.height % height != 0)
     { return i_log.Error("CreateFrame", 
         $"wrong value. ImageWH={_t2d.width},{_t2d.height}, OneFrameWH={width},{height}"); }
     int w_cnt = _t2d.width / width;

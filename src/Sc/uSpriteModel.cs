@@ -41,8 +41,8 @@ public class uSpriteModel
     { LogWriter.Create(null, "SpriteModel").Error("Load", "failed. file=" + Dir.SPath(path));
       return null; }
 
-    // If the file is empty, the deserializer returns null and this throws outside the try block.
-    if(!us.Init(_dir, _filename))
+    // An empty file deserializes to null, which is no model.
+    if(us == null || !us.Init(_dir, _filename))
     { return null; }
     return us; }
 
@@ -53,15 +53,16 @@ public class uSpriteModel
     foreach(var image in images)
     { if(!image.Init(_dir, _filename, detail))
       { return false; }
-      // Add throws on a duplicate image name instead of returning false.
-      i_dic_img.Add(image.name, image); }
+      if(!i_dic_img.TryAdd(image.name, image))
+      { return i_log.Error("Init", "duplicate image-name=" + image.name); } }
 
     if(animations == null || animations.Count <1)
     { return i_log.Error("Init", "not exist animations."); }
     foreach(var anim in animations)
     { if(!anim.Init(_filename, i_dic_img))
       { return false; }
-      i_dic_anim.Add(anim.name, anim); }
+      if(!i_dic_anim.TryAdd(anim.name, anim))
+      { return i_log.Error("Init", "duplicate animation-name=" + anim.name); } }
 
     if(states == null || states.Count <1)
     { return i_log.Error("Init", "not exist states."); }

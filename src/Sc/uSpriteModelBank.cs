@@ -90,6 +90,8 @@ public class uSpriteModelBank
 
   static Dictionary<string, uSpriteModel> GetDic(string _group_name)
   {
+    // Created under the name that PeekDic looks up, so a null or empty name is the default group.
+    _group_name = _group_name == null || _group_name.Length < 1 ? C_DefaultGroup : _group_name;
     var dic = PeekDic(_group_name);
     if(dic == null)
     { dic = s_dic_group[_group_name] = new Dictionary<string, uSpriteModel>(); }

@@ -90,9 +90,8 @@ namespace Sc
 		}
 
 		/// <summary>
-		/// Duplicate names are rejected. When sorting is on, the dictionary is rebuilt in key
-		/// order, so a new instance replaces i_dic and anything still holding the old dic or rx no
-		/// longer sees later changes.
+		/// Duplicate names are rejected. When sorting is on, the entries are put back in key order
+		/// in the same dictionary, so anything holding dic or rx sees later changes.
 		/// </summary>
 		public bool Add(xValue _xv)
 		{
@@ -102,8 +101,9 @@ namespace Sc
 
 			if (i_is_sorted)
 			{
-				var d = i_dic.OrderBy(x => x.Key).ToDictionary(x => x.Key, y => y.Value);
-				i_dic = d.ToReactiveDictionary();
+				var d = i_dic.OrderBy(x => x.Key).ToArray();
+				i_dic.Clear();
+				foreach (var x in d) { i_dic.Add(x.Key, x.Value); }
 			}
 
 			return true;
@@ -196,16 +196,26 @@ namespace Sc
 
 		///////////////////////////////////////
 
+		// The Lua tables being read, outermost first. A table that one of them holds again fails,
+		// so it is left out like "_G".
+		private static readonly List<LuaTable> s_reading = new List<LuaTable>();
+
 		private bool CCfromLuaTable(LuaTable _t)
 		{
-			// Named keys are read first, then array entries 1..Length.
-			_t.ForEach<string, object>(RegistObject);
-			for (int i = 1; i <= _t.Length; ++i)
+			if (s_reading.Contains(_t)) { return false; }
+			s_reading.Add(_t);
+			try
 			{
-				// Indexes are padded to width 3, for example " 1" becomes "  1", so key order
-				// matches numeric order up to 999.
-				RegistObject(i.ToString().PadLeft(3) ?? "", _t.Get<object, object>(i));
+				// Named keys are read first, then array entries 1..Length.
+				_t.ForEach<string, object>(RegistObject);
+				for (int i = 1; i <= _t.Length; ++i)
+				{
+					// Indexes are padded to width 3, for example " 1" becomes "  1", so key order
+					// matches numeric order up to 999.
+					RegistObject(i.ToString().PadLeft(3) ?? "", _t.Get<object, object>(i));
+				}
 			}
+			finally { s_reading.Remove(_t); }
 
 			return true;
 		}

@@ -32,18 +32,7 @@ namespace UniRx
 
 	public class ReactiveDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IDisposable
 	{
-		public ReactiveDictionary() {}
-		public ReactiveDictionary(IDictionary<TKey, TValue> _source) : base(_source) {}
-
 		public void Dispose() {}
-	}
-
-	public static class ReactiveDictionaryExtensions
-	{
-		public static ReactiveDictionary<TKey, TValue> ToReactiveDictionary<TKey, TValue>(this Dictionary<TKey, TValue> _source)
-		{
-			return new ReactiveDictionary<TKey, TValue>(_source);
-		}
 	}
 
 	public static class Observable

@@ -94,7 +94,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		internal string path;
 		internal byte[] data;
@@ -106,6 +106,8 @@ namespace UnityEngine.Networking
 			data = File.ReadAllBytes(path);
 			isDone = true;
 		}
+
+		public void Dispose() { data = null; }
 	}
 
 	public static class UnityWebRequestMultimedia

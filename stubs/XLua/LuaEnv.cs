@@ -177,6 +177,10 @@ namespace XLua
 
 		internal LuaTable(LuaEnv _env, Table _table) { env = _env; table = _table; }
 
+		/// Two handles on one Lua table are equal.
+		public override bool Equals(object _other) { return _other is LuaTable t && t.table == table; }
+		public override int GetHashCode() { return table.GetHashCode(); }
+
 		public T Get<T>(string _key) { return env.ToCs<T>(table.Get(_key)); }
 		public TValue Get<TKey, TValue>(TKey _key) { return env.ToCs<TValue>(table.Get(env.ToLua(_key))); }
 		public void Set<TKey, TValue>(TKey _key, TValue _value) { table.Set(env.ToLua(_key), env.ToLua(_value)); }
