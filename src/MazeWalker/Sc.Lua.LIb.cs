@@ -398,7 +398,7 @@ public class WalkerMap
     if(i_map == null)  {   return  false;  }
 
     // Init fails when the map has no '@'. Only the first '@' found is used as the walker position.
-    i_atmark_pos = i_map.GetCharPos('@');
+    i_atmark_pos = i_map.GetCharPos(Map.C_MapChip_Walker);
     if((i_atmark_pos.x < 0) || (i_atmark_pos.y < 0))  {   return  false;  }
 
     if(!i_vm.cres.Get<string>("walker.current_mapchip", out i_current_mapchip, true))

@@ -131,17 +131,17 @@ namespace MazeWalker.VM
 			Map walkermap = Map.CreateBlankMap(
 				i_vm.cres,
 				"walker.map",
-				walkerview.width, walkerview.height, '?'.ToString(), "walkermap"
+				walkerview.width, walkerview.height, Map.C_MapChip_Unknown.ToString(), "walkermap"
 			);
 			// walkermap can only be checked after it is created from the view size, so the null
 			// checks are grouped here; walkerview is already known to be non-null.
 			if( mazemap == null || walkerview == null || conv_rule == null || walkermap == null ) return false;
 
 			// @の位置を取得.
-			CoordMazeMap walkerpos = walkerview.GetCharPos( '@' );
+			CoordMazeMap walkerpos = walkerview.GetCharPos( Map.C_MapChip_Walker );
 			if( walkerpos.x < 0 || walkerpos.y < 0 )
 			{
-				return i_log.Error( "UpdateWalkermap", string.Format( "not found walker-mark '{0}'.", '@' ) );
+				return i_log.Error( "UpdateWalkermap", string.Format( "not found walker-mark '{0}'.", Map.C_MapChip_Walker ) );
 			}
 
 			// マップを作る.
@@ -168,17 +168,17 @@ namespace MazeWalker.VM
 					char conv = conv_rule[ mm, c ];
 					// A '\0' from the table means no rule for this pair; the cell shows '?' and
 					// the whole update reports failure, but the rest of the map is still filled.
-					if( conv == '\0' )
+					if( conv == MapchipConverter.C_MapChip_Error )
 					{
 						isSucceeded = false;
-						conv = '?';
+						conv = Map.C_MapChip_Unknown;
 					}
 
 					// 現在地の場合は変数にも設定.
 					if( x == walkerpos.x && y == walkerpos.y )
 					{
 						i_mapchip.val = conv.ToString();
-						walkermap[x,y] = '@';
+						walkermap[x,y] = Map.C_MapChip_Walker;
 					}
 					else
 					{
