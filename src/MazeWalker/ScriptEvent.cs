@@ -146,7 +146,7 @@ namespace MazeWalker {
         public bool CallAll(PhaseSituation _si) {
 
             // Sums up the results of all the queues.
-            IsSuccess suc = IsSuccess.Create(0);
+            IsSuccess suc = IsSuccess.Create(IsSuccess.C_DefaultTrueRetcode);
 
             foreach (var v in i_dic.Values.ToArray()) {
                 // i_act_queue is set so scripts can call SetRepeat and read section_name and

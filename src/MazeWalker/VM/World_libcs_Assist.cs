@@ -28,7 +28,7 @@ namespace MazeWalker.VM {
         /// 真偽型
         /// </summary>
         public IsSuccess CreateIsSuccess() {
-            return new IsSuccess( 0 );
+            return new IsSuccess( IsSuccess.C_DefaultTrueRetcode );
         }
 
         public System.Random CreateRandom() {
